@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Xml;
-using Dorvafen.ScriptExchange.Common.Constants;
 using Dorvafen.ScriptExchange.Common.Utilities;
 using Dorvafen.ScriptExchange.Common;
 using Dorvafen.ScriptExchange.DataContracts;

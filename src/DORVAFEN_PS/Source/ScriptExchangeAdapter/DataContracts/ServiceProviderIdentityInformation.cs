@@ -4,6 +4,7 @@ namespace Dorvafen.ScriptExchangeAdapter.DataContracts
     using System.Security.Cryptography.X509Certificates;
     using System.ServiceModel;
     using Dorvafen.ScriptExchange.DataContracts;
+    using ServiceProviderInformation = Dorvafen.ScriptExchange.DataContracts.ServiceProviderInformation;
     using Dorvafen.ScriptExchangeAdapter.DorvafenGateway;
 
     public class ServiceProviderIdentityInformation

@@ -38,7 +38,8 @@ namespace Dorvafen.ScriptExchangeAdapter
             if (!File.Exists(logFilePath))
                 CreateLogFile(logFilePath);
 
-            xmlDoc.Load(logFilePath);
+            using (FileStream logFile = File.OpenRead(logFilePath))
+                xmlDoc.Load(logFile);
 
             return xmlDoc;
         }

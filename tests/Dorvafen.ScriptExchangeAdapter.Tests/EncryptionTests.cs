@@ -1,0 +1,27 @@
+using System.Xml;
+using Xunit;
+
+namespace Dorvafen.ScriptExchangeAdapter.Tests
+{
+    public class EncryptionTests
+    {
+        [Fact]
+        public void EncryptThenDecryptGivesBackEachContent()
+        {
+            var adapter = new TestAdapter();
+            var document = new XmlDocument();
+            document.LoadXml(TestAdapter.EPrescription(adapter.GenerateSCID()));
+            XmlNodeList contents = document.SelectNodes("//Content");
+
+            XmlDocument encrypted = adapter.Encrypt(document);
+            XmlNodeList encryptedContents = encrypted.SelectNodes("//Content");
+            Assert.Equal(2, encrypted.SelectNodes("//Item/SessionKey[Key and IV and CertificateVersion='1']").Count);
+            Assert.DoesNotContain("Amoxicillin", encrypted.OuterXml);
+
+            XmlNodeList decryptedContents = adapter.Decrypt(encrypted).SelectNodes("//Content");
+            Assert.Equal(contents.Count, decryptedContents.Count);
+            for (int i = 0; i < contents.Count; i++)
+                Assert.Equal(contents[i].InnerXml, decryptedContents[i].InnerXml);
+        }
+    }
+}
