@@ -21,7 +21,7 @@ using Dorvafen.ScriptExchange.Common.Utilities;
 
 namespace Dorvafen.ScriptExchangeAdapter
 {
-    public abstract class ScriptExchangeAdapterBaseClass : IScriptExchangeAdapterOutbound
+    public abstract class ScriptExchangeAdapterBaseClass : IScriptExchangeAdapterOutbound, DorvafenAdapter.IScriptExchangeAdapterInbound
     {
         private bool isRetry;
         private bool isPingRetry;
@@ -784,6 +784,11 @@ namespace Dorvafen.ScriptExchangeAdapter
         #region Protected Abstract Methods
 
         protected abstract DorvafenAdapterMessage ProcessMessage(DorvafenAdapterMessage message);
+
+        public DorvafenAdapterMessage ReceiveDorvafenMessage(DorvafenAdapterMessage message)
+        {
+            return ProcessMessage(message);
+        }
 
         protected void SetOperationResult(ref XmlDocument ePrescription, OperationResultType resultType)
         {

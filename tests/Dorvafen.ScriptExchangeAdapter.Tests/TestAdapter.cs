@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.ServiceModel;
 using System.Xml;
 using Dorvafen.ScriptExchange.DataContracts;
 
@@ -12,6 +13,7 @@ namespace Dorvafen.ScriptExchangeAdapter.Tests
     /// <summary>
     /// A vendor adapter as tests use it: the base class with its protected rules made callable
     /// </summary>
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
     public class TestAdapter : ScriptExchangeAdapterBaseClass
     {
         static TestAdapter()
