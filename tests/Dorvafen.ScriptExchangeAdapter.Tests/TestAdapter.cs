@@ -45,7 +45,7 @@ namespace Dorvafen.ScriptExchangeAdapter.Tests
 
         protected override DorvafenAdapterMessage ProcessMessage(DorvafenAdapterMessage message)
         {
-            return message;
+            return new DorvafenAdapterMessage { Header = message.Header, Payload = "<Processed>" + message.Payload + "</Processed>" };
         }
 
         /// <summary>
