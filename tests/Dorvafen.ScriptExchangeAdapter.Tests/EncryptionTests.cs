@@ -8,7 +8,7 @@ namespace Dorvafen.ScriptExchangeAdapter.Tests
         [Fact]
         public void EncryptThenDecryptGivesBackEachContent()
         {
-            var adapter = new TestAdapter();
+            TestAdapter adapter = ServiceHosts.Adapter;
             var document = new XmlDocument();
             document.LoadXml(TestAdapter.EPrescription(adapter.GenerateSCID()));
             XmlNodeList contents = document.SelectNodes("//Content");

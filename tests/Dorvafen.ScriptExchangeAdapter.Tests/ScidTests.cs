@@ -8,7 +8,7 @@ namespace Dorvafen.ScriptExchangeAdapter.Tests
 {
     public class ScidTests
     {
-        private static readonly TestAdapter Adapter = new TestAdapter();
+        private static readonly TestAdapter Adapter = ServiceHosts.Adapter;
 
         private static string FirstError(string scid, string messageType)
         {
