@@ -607,6 +607,7 @@ namespace Dorvafen.ScriptExchangeAdapter
             }
             catch (Exception ex)
             {
+                result[0].IsSuccessful = false;
                 provider.AbortServiceChannel();                
                 string message = string.Format("{0} The error occurred with the User Entity {1}. Details of the error are as follows: {2} {3}",
                     ErrorMessages.E99030, provider.EntityId, ex.Message, ex.Source);
@@ -836,6 +837,7 @@ namespace Dorvafen.ScriptExchangeAdapter
             }
 
             randomnumberbuffer = null;
+            rngProvider.Dispose();
             rngProvider = null;
 
             return scid.ToString();
@@ -849,7 +851,7 @@ namespace Dorvafen.ScriptExchangeAdapter
             validationErrors = new List<OperationError>();
 
             // For New Prescriptions validate SCID with ServiceProvider Info.
-            if (messageType == "DORVAFEN001")
+            if (messageType == "DORVAFEN001" && scid.Length >= 6)
             {
                 if (scid.Substring(0, 1) != serviceprovider.HealthIdentityCode)
                 {

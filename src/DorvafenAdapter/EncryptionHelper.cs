@@ -187,7 +187,7 @@ namespace Dorvafen.ScriptExchangeAdapter
                   
                         if (content != null)
                         {
-                            var compressedBytes = CompressionHelper.Compress(Encoding.ASCII.GetBytes(content.InnerXml));
+                            var compressedBytes = CompressionHelper.Compress(Encoding.UTF8.GetBytes(content.InnerXml));
                             encStream.Write(compressedBytes, 0, compressedBytes.Length);
                             encStream.FlushFinalBlock();
                             encStream.Close();
@@ -232,12 +232,18 @@ namespace Dorvafen.ScriptExchangeAdapter
                     {
                         XmlNode itemsNode = eprescription.SelectSingleNode(".//*[local-name()='Items']");
 
+                        if (itemsNode == null)
+                            continue;
+
                         foreach (XmlNode item in itemsNode.ChildNodes)
                         {
                             var keyNode = item.SelectSingleNode(".//*[local-name()='SessionKey']/*[local-name()='Key']");
                             var ivNode = item.SelectSingleNode(".//*[local-name()='SessionKey']/*[local-name()='IV']");
                             var certificateVersionNode = item.SelectSingleNode(".//*[local-name()='SessionKey']/*[local-name()='CertificateVersion']");
                          
+                            if (keyNode == null)
+                                continue;
+
                             ICryptoTransform decryptor = GetDecryptor(keyNode.InnerText, ivNode.InnerText, certificateVersionNode.InnerText);
                          
                             XmlNode content = item.SelectSingleNode(".//*[local-name()='Content']");
@@ -249,11 +255,11 @@ namespace Dorvafen.ScriptExchangeAdapter
                           
                             var inData = new Byte[ms.Length];
                           
-                            encStream.Read(inData, 0, inData.Length);
+                            Array.Resize(ref inData, encStream.Read(inData, 0, inData.Length));
 
                             var originalDataBytes = CompressionHelper.Decompress(inData);
                          
-                            content.InnerXml = Encoding.ASCII.GetString(originalDataBytes);
+                            content.InnerXml = Encoding.UTF8.GetString(originalDataBytes);
 
                             inData = null;
                             originalDataBytes = null;

@@ -47,6 +47,7 @@ namespace Dorvafen.ScriptExchangeAdapter
                 using (var stringReader = new StringReader(xmlMessage))
                 {
                     var xmlReader = new XmlTextReader(stringReader);
+                    xmlReader.DtdProcessing = DtdProcessing.Prohibit;
                     var serializer = new DataContractSerializer(typeof(DorvafenAdapterMessage));
                    
                     message = (DorvafenAdapterMessage)serializer.ReadObject(xmlReader);

@@ -105,6 +105,7 @@ namespace Dorvafen.ScriptExchangeAdapter.Tests
             {
                 string scid = client.GenerateSCID();
 
+                Assert.False(Assert.Single(client.Ping()).IsSuccessful);
                 Assert.Equal(ErrorCodes.E99016, FaultCode(() => Send(client, scid)));
                 Assert.Equal(ErrorCodes.E99022, FaultCode(() => Send(client, client.GenerateSCID(), "DORVAFEN003")));
 

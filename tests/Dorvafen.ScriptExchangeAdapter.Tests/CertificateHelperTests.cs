@@ -8,7 +8,7 @@ namespace Dorvafen.ScriptExchangeAdapter.Tests
         [Fact]
         public void GetPKICertificateFindsTheCertificateByThumbprintAsConfigured()
         {
-            const string password = GlobalConstants.CertificateVersioningService_PrivateKeyPassword;
+            string password = GlobalConstants.CertificateVersioningService_PrivateKeyPassword;
 
             var spaced = CertificateHelper.GetPKICertificate("c6 fb 5b 21 38 55 5c 0b 30 25 3d dc 20 6b 48 b5 af f4 9c 41", "Data/test.pfx", password);
             var coloned = CertificateHelper.GetPKICertificate("C6:FB:5B:21:38:55:5C:0B:30:25:3D:DC:20:6B:48:B5:AF:F4:9C:41", "Data/test.pfx", password);

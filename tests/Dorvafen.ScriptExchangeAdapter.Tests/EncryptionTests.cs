@@ -10,7 +10,8 @@ namespace Dorvafen.ScriptExchangeAdapter.Tests
         {
             TestAdapter adapter = ServiceHosts.Adapter;
             var document = new XmlDocument();
-            document.LoadXml(TestAdapter.EPrescription(adapter.GenerateSCID()));
+            document.LoadXml(TestAdapter.EPrescription(adapter.GenerateSCID()).Replace("Paracetamol", "Paracétamol")
+                .Replace("</Items>", "<Item><Note>Take with food</Note></Item></Items>"));
             XmlNodeList contents = document.SelectNodes("//Content");
 
             XmlDocument encrypted = adapter.Encrypt(document);
@@ -22,6 +23,10 @@ namespace Dorvafen.ScriptExchangeAdapter.Tests
             Assert.Equal(contents.Count, decryptedContents.Count);
             for (int i = 0; i < contents.Count; i++)
                 Assert.Equal(contents[i].InnerXml, decryptedContents[i].InnerXml);
+
+            var withoutItems = new XmlDocument();
+            withoutItems.LoadXml("<ePrescription><SCID>A12345ABCDEFGHIJK0</SCID></ePrescription>");
+            Assert.Equal(withoutItems.OuterXml, adapter.Decrypt(adapter.Encrypt(withoutItems)).OuterXml);
         }
     }
 }

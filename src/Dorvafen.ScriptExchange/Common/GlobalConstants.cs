@@ -1,11 +1,16 @@
 namespace Dorvafen.ScriptExchange.Common
 {
+    using System.Configuration;
+
     public static class GlobalConstants
     {
         /// <summary>
-        /// Password of the PFX data that the certificate versioning service hands out
+        /// Password of the PFX data that the certificate versioning service hands out, from the setting CertificateVersioningService.PrivateKeyPassword
         /// </summary>
-        public const string CertificateVersioningService_PrivateKeyPassword = "Dorvafen.CertificateVersioning";
+        public static string CertificateVersioningService_PrivateKeyPassword
+        {
+            get { return ConfigurationManager.AppSettings["CertificateVersioningService.PrivateKeyPassword"]; }
+        }
     }
 
     /// <summary>

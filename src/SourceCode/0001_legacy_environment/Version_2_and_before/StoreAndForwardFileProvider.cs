@@ -28,10 +28,10 @@ namespace Dorvafen.ScriptExchangeAdapter
             base.Initialize(name, config);
 
             if (String.IsNullOrEmpty(config["messageStorePath"]))
-                ExceptionHelper.ExecuteExceptionPolicy(new ConfigurationErrorsException("messageStorePath must be set to the appropriate value"));
+                throw ExceptionHelper.ExecuteExceptionPolicy(new ConfigurationErrorsException("messageStorePath must be set to the appropriate value"));
 
             if (String.IsNullOrEmpty(config["intervalInSeconds"]))
-                ExceptionHelper.ExecuteExceptionPolicy(new ConfigurationErrorsException("intervalInSeconds must be set to the appropriate value"));
+                throw ExceptionHelper.ExecuteExceptionPolicy(new ConfigurationErrorsException("intervalInSeconds must be set to the appropriate value"));
 
             BasePath = Path.GetFullPath(config["messageStorePath"]);
             IntervalInSeconds = Convert.ToInt32(config["intervalInSeconds"]);
@@ -72,10 +72,10 @@ namespace Dorvafen.ScriptExchangeAdapter
             var queueFilename = log.CreateElement("Filename");
             XmlElement date = log.CreateElement("Date");
 
-            scid.InnerXml = prescriptionScid;
-            guid.InnerXml = prescriptionGuid;
+            scid.InnerText = prescriptionScid;
+            guid.InnerText = prescriptionGuid;
             activityTypeElement.InnerXml = activityType.ToString();
-            queueFilename.InnerXml = filename;
+            queueFilename.InnerText = filename;
             date.InnerXml = DateTime.Now.ToString();
 
             activity.AppendChild(scid);
@@ -200,6 +200,9 @@ namespace Dorvafen.ScriptExchangeAdapter
                 {
                    
                     archiveMethod = (Int32)ArchiveMethod.UnChanged;
+                    scid = null;
+                    guid = null;
+                    errorMessage = String.Empty;
 
                     try
                     {

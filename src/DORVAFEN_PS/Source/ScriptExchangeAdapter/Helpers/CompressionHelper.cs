@@ -91,6 +91,10 @@ namespace Dorvafen.ScriptExchangeAdapter
             }
             while (amountAvailable > 0);
 
+            //Close the streams
+            zip.Close();
+            compressInMemoryStream.Close();
+
             //Create byte array to return and copy data from our decompress byte array to this one
             byte[] decompressed = new byte[totalCount];
             Array.Copy(decompressedByteArray, decompressed, totalCount);
