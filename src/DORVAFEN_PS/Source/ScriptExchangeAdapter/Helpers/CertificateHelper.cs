@@ -63,7 +63,8 @@ namespace Dorvafen.ScriptExchangeAdapter
                     someCertificate = certificateManager.FindPsiCertificateByThumbprint(thumbprint);
                 }
 
-                certificateList.Add(someCertificate);
+                if (someCertificate != null)
+                    certificateList.Add(someCertificate);
             }
             else
                 someCertificate = certificateExists;
