@@ -220,8 +220,7 @@ namespace Dorvafen.ScriptExchangeAdapter
         {
             try
             {
-                XmlDocument xmlEPrescriptionDocument = new XmlDocument();
-                xmlEPrescriptionDocument = message;
+                XmlDocument xmlEPrescriptionDocument = message;
 
                 XmlNodeList ePrescriptionNodeList = xmlEPrescriptionDocument.SelectNodes(".//*[local-name()='ePrescription']");
 
@@ -288,10 +287,10 @@ namespace Dorvafen.ScriptExchangeAdapter
 
             if (content != null)
             {
-                var isSessionExist = item.SelectSingleNode("./*[local-name()='SessionKey']");
+                var existingSessionKey = item.SelectSingleNode("./*[local-name()='SessionKey']");
 
-                if (isSessionExist != null)
-                    item.RemoveChild(isSessionExist); 
+                if (existingSessionKey != null)
+                    item.RemoveChild(existingSessionKey); 
 
                 var sessionKey = eprescription.CreateElement("SessionKey", eprescription.DocumentElement.NamespaceURI);
                 var key = eprescription.CreateElement("Key", eprescription.DocumentElement.NamespaceURI);

@@ -155,7 +155,7 @@ namespace Dorvafen.ScriptExchangeAdapter
             serviceProviderIdentityList = new List<ServiceProviderIdentityInformation>();
             IEnumerator enumerator;
             ServiceProviderIdentityConfigurationSection section = ServiceProviderIdentityConfigurationSection.Settings;
-            enumerator = ((ConfigurationElementCollection)section.ValidServiceProviders).GetEnumerator();
+            enumerator = section.ValidServiceProviders.GetEnumerator();
 
             StoreName defaultStoreName = section.DefaultStoreName;
             StoreLocation defaultStoreLocation = section.DefaultStoreLocation;
@@ -470,7 +470,6 @@ namespace Dorvafen.ScriptExchangeAdapter
             DorvafenAdapterMessage response;
             XmlDocument assembledmessage;
             List<OperationError> validationErrors;
-            Exception exa;
 
             try
             {
@@ -480,8 +479,7 @@ namespace Dorvafen.ScriptExchangeAdapter
             }
             catch (Exception ex)
             {
-                exa = ex;
-                throw ExceptionHelper.ExecuteExceptionPolicy(exa, ErrorCodes.E99002, ErrorMessages.E99002);
+                throw ExceptionHelper.ExecuteExceptionPolicy(ex, ErrorCodes.E99002, ErrorMessages.E99002);
             }
                           
             try
@@ -504,9 +502,8 @@ namespace Dorvafen.ScriptExchangeAdapter
                     }
                     catch (Exception ex)
                     {
-                        exa = ex;
                         provider.AbortServiceChannel();
-                        throw exa;
+                        throw ex;
                     }
 
                     AssembleResponseMessage(request, ref response);
@@ -540,21 +537,19 @@ namespace Dorvafen.ScriptExchangeAdapter
             }
             catch(Exception ex) 
             {
-                exa = ex;
                 provider.AbortServiceChannel();
 
                 // A fault returned by the service for an invalid request is passed on to the client
                 // and the message is not stored; only connectivity errors lead to store and forward.
                 string error = ErrorCodes.E99016 ;
-                if (exa.GetType() == typeof(FaultException<ServiceFault>) &&
-                        ((FaultException<ServiceFault>)exa).Detail.Code != ErrorCodes.E00001)
+                if (ex.GetType() == typeof(FaultException<ServiceFault>) &&
+                        ((FaultException<ServiceFault>)ex).Detail.Code != ErrorCodes.E00001)
                 {
-                    FaultException<ServiceFault> fault = (FaultException<ServiceFault>)exa;
-                    throw ExceptionHelper.ExecuteExceptionPolicy(exa, ErrorCodes.E99006, ErrorMessages.E99006);
+                    throw ExceptionHelper.ExecuteExceptionPolicy(ex, ErrorCodes.E99006, ErrorMessages.E99006);
                 }
 
-                if (exa.GetType() == typeof(FaultException<ServiceFault>) &&
-                        ((FaultException<ServiceFault>)exa).Detail.Code == ErrorCodes.E00001)
+                if (ex.GetType() == typeof(FaultException<ServiceFault>) &&
+                        ((FaultException<ServiceFault>)ex).Detail.Code == ErrorCodes.E00001)
                     error = ErrorCodes.E00001;
 
                 if (IsMessageTypeStoreandForward(messageType))
@@ -567,7 +562,7 @@ namespace Dorvafen.ScriptExchangeAdapter
                 }
                 else
                 {
-                    throw ExceptionHelper.ExecuteExceptionPolicy(exa, ErrorCodes.E99022, ErrorMessages.E99022);
+                    throw ExceptionHelper.ExecuteExceptionPolicy(ex, ErrorCodes.E99022, ErrorMessages.E99022);
                 }
             }
         }

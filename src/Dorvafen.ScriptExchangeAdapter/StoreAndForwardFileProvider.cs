@@ -184,7 +184,7 @@ namespace Dorvafen.ScriptExchangeAdapter
         {
             DorvafenAdapterMessage message;
             IEnumerable<FileInfo> files;
-            Int32 archiveMethod = (Int32)ArchiveMethod.UnChanged; // Initialise to un-changed method
+            ArchiveMethod archiveMethod = ArchiveMethod.UnChanged; // Initialise to un-changed method
             String[] filenameParameters;
             String guid = null;
             String scid = null;
@@ -199,7 +199,7 @@ namespace Dorvafen.ScriptExchangeAdapter
                 foreach (FileInfo file in files)
                 {
                    
-                    archiveMethod = (Int32)ArchiveMethod.UnChanged;
+                    archiveMethod = ArchiveMethod.UnChanged;
                     scid = null;
                     guid = null;
                     errorMessage = String.Empty;
@@ -232,12 +232,12 @@ namespace Dorvafen.ScriptExchangeAdapter
                                                             message.Header.Sender.OrganisationID,
                                                             message.Header.Receiver.OrganisationID);
                             }
-                            archiveMethod = (Int32)ArchiveMethod.Complete;
+                            archiveMethod = ArchiveMethod.Complete;
                         }
                         else
                         {
                             // Check to see if the store and forward service is available
-                            archiveMethod = (Int32)ArchiveMethod.UnChanged;
+                            archiveMethod = ArchiveMethod.UnChanged;
                             return;
                         }
 
@@ -250,7 +250,7 @@ namespace Dorvafen.ScriptExchangeAdapter
 
                         errorMessage = String.Format("{0}|{1}|{2}", faultEx.Message, faultEx.Source, faultEx.Detail);
 
-                        archiveMethod = (Int32)ArchiveMethod.Error;
+                        archiveMethod = ArchiveMethod.Error;
 
                         ExceptionHelper.ExecuteExceptionPolicy(faultEx);
 
@@ -261,20 +261,20 @@ namespace Dorvafen.ScriptExchangeAdapter
 
                         if (ex.GetType() == typeof(FaultException<ServiceFault>))
                         {
-                            archiveMethod = (Int32)ArchiveMethod.Error;
+                            archiveMethod = ArchiveMethod.Error;
 
-                            ExceptionHelper.ExecuteExceptionPolicy((FaultException<ServiceFault>)ex);
+                            ExceptionHelper.ExecuteExceptionPolicy(ex);
                         }
                         else
                         {
-                            archiveMethod = (Int32)ArchiveMethod.UnChanged;
+                            archiveMethod = ArchiveMethod.UnChanged;
 
                             ExceptionHelper.ExecuteExceptionPolicy(ex);
                         }
                     }
                     finally
                     {
-                        ArchiveFile(scid, guid, file, (ArchiveMethod)archiveMethod, errorMessage);
+                        ArchiveFile(scid, guid, file, archiveMethod, errorMessage);
                     }
                 }
             }
