@@ -52,24 +52,24 @@ namespace Dorvafen.ScriptExchangeAdapter
         /// <returns>find certificate from Pki store with given certificate thumbprint, pki store path and password</returns>
         internal static X509Certificate2 GetPKICertificate(string thumbprint, string pkistorelocation, string pkistorepassword)
         {
-            X509Certificate2 someCertificate;
+            X509Certificate2 certificate;
             thumbprint = thumbprint.Replace(" ", "").Replace(":", "");
-            var certificateExists = certificateList.Where(x => x.Thumbprint.ToUpper() == thumbprint.ToUpper()).FirstOrDefault();
-            if (certificateExists == null)
+            var cachedCertificate = certificateList.Where(x => x.Thumbprint.ToUpper() == thumbprint.ToUpper()).FirstOrDefault();
+            if (cachedCertificate == null)
             {
                 // Initialize PSI Certificate Manager
                 using (PsiCertificateManager certificateManager = new PsiCertificateManager(pkistorelocation, pkistorepassword))
                 {
-                    someCertificate = certificateManager.FindPsiCertificateByThumbprint(thumbprint);
+                    certificate = certificateManager.FindPsiCertificateByThumbprint(thumbprint);
                 }
 
-                if (someCertificate != null)
-                    certificateList.Add(someCertificate);
+                if (certificate != null)
+                    certificateList.Add(certificate);
             }
             else
-                someCertificate = certificateExists;
+                certificate = cachedCertificate;
 
-            return someCertificate;
+            return certificate;
         }
 
         /// <summary>
@@ -134,8 +134,8 @@ namespace Dorvafen.ScriptExchangeAdapter
             // remove spaces and colons
             thumbprint = thumbprint.Replace(" ", "").Replace(":", "");
 
-            var someCertificate = certificateList.Where(x => x.Thumbprint.ToUpper() == thumbprint.ToUpper()).FirstOrDefault();
-            if(someCertificate==null)
+            var cachedCertificate = certificateList.Where(x => x.Thumbprint.ToUpper() == thumbprint.ToUpper()).FirstOrDefault();
+            if(cachedCertificate==null)
             {
                 // Get certificate store
                 X509Store store = GetCertificateStore(storeName, storeLocation);
@@ -159,7 +159,7 @@ namespace Dorvafen.ScriptExchangeAdapter
                 store.Close();
             }
             else
-                certificate = someCertificate;
+                certificate = cachedCertificate;
 
             return certificate;
         }

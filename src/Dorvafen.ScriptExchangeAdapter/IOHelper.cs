@@ -76,7 +76,7 @@ namespace Dorvafen.ScriptExchangeAdapter
             string filename;
             string[] filenameParameters;
             FileInfo fileInfo;
-            string signedOrUnencrypted = null;
+            string scid = null;
             string guid = null;
             try
             {
@@ -84,7 +84,7 @@ namespace Dorvafen.ScriptExchangeAdapter
                 filename = fileInfo.Name;
 
                 filenameParameters = filename.Split(new Char[] { '_' });
-                signedOrUnencrypted = filenameParameters[1];
+                scid = filenameParameters[1];
                 guid = new Guid(filenameParameters[2]).ToString();
 
                 return filenameParameters;              

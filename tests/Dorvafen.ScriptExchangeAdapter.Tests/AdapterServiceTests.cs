@@ -10,7 +10,7 @@ using Xunit;
 namespace Dorvafen.ScriptExchangeAdapter.Tests
 {
     /// <summary>
-    /// The adapter's jobs, called as prescribing software calls them, on the test adapter hosted for both of its contracts
+    /// The adapter's operations, called as prescribing software calls them, on the test adapter hosted for both of its contracts
     /// </summary>
     public class AdapterServiceTests
     {
